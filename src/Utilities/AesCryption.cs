@@ -1,0 +1,86 @@
+using ScribeAssistEntitlementManagement.Logs;
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace ScribeAssistEntitlementManagement.Utilities
+{
+    public static class AESCryption
+    {
+        private const string AES_IV = "AES_IV_PLACEHOLD";
+        private const string AES_Key = "AES_KEY_PLACEHLD";
+
+        public static string Encrypt(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return "";
+            }
+            string cipher;
+            try
+            {
+                using (RijndaelManaged rijdael = new RijndaelManaged())
+                {
+                    rijdael.BlockSize = 128;
+                    rijdael.KeySize = 128;
+                    rijdael.Mode = CipherMode.CBC;
+                    rijdael.Padding = PaddingMode.PKCS7;
+                    rijdael.IV = Encoding.UTF8.GetBytes(AES_IV);
+                    rijdael.Key = Encoding.UTF8.GetBytes(AES_Key);
+                    ICryptoTransform encryptor = rijdael.CreateEncryptor(rijdael.Key, rijdael.IV);
+                    using (MemoryStream mStream = new MemoryStream())
+                    {
+                        using (CryptoStream ctStream = new CryptoStream(mStream, encryptor, CryptoStreamMode.Write))
+                        using (var sw = new StreamWriter(ctStream))
+                        {
+                            sw.Write(text);
+                        }
+                        cipher = Convert.ToBase64String(mStream.ToArray());
+                    }
+                    return cipher;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteErrorLog(ex);
+            }
+            return "";
+        }
+
+        public static string Decrypt(string cipher)
+        {
+            if (string.IsNullOrEmpty(cipher))
+            {
+                return "";
+            }
+            string text = string.Empty;
+            try
+            {
+                using (RijndaelManaged rijdael = new RijndaelManaged())
+                {
+                    rijdael.BlockSize = 128;
+                    rijdael.KeySize = 128;
+                    rijdael.Mode = CipherMode.CBC;
+                    rijdael.Padding = PaddingMode.PKCS7;
+                    rijdael.IV = Encoding.UTF8.GetBytes(AES_IV);
+                    rijdael.Key = Encoding.UTF8.GetBytes(AES_Key);
+                    ICryptoTransform decryptor = rijdael.CreateDecryptor(rijdael.Key, rijdael.IV);
+                    using (MemoryStream mStream = new MemoryStream(Convert.FromBase64String(cipher)))
+                    using (CryptoStream ctStream = new CryptoStream(mStream, decryptor, CryptoStreamMode.Read))
+                    using (var sr = new StreamReader(ctStream))
+                    {
+                        text = sr.ReadLine();
+                    }
+                    return text;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteErrorLog(ex);
+            }
+            return "";
+        }
+
+    }
+}
