@@ -1,5 +1,5 @@
 using ScribeAssistEntitlementManagement.Constants;
-using ScribeAssistEntitlementManagement.Constants.Enums;
+using static ScribeAssistEntitlementManagement.Constants.Enums;
 using ScribeAssistEntitlementManagement.Helpers;
 using ScribeAssistEntitlementManagement.Models.Dtos;
 using System;

@@ -5,7 +5,6 @@ using System.Text;
 using System.Collections.Generic;
 using System.Linq;
 using ScribeAssistEntitlementManagement.Constants;
-using ScribeAssistEntitlementManagement.Exceptions;
 using ScribeAssistEntitlementManagement.Helpers;
 using ScribeAssistEntitlementManagement.Logs;
 using ScribeAssistEntitlementManagement.Models.Dtos;

@@ -1,6 +1,6 @@
 using Prism.Commands;
 using Prism.Mvvm;
-using ScribeAssistEntitlementManagement.Constants.Enums;
+using static ScribeAssistEntitlementManagement.Constants.Enums;
 using ScribeAssistEntitlementManagement.Helpers;
 using ScribeAssistEntitlementManagement.Logs;
 using ScribeAssistEntitlementManagement.Models.Dtos;

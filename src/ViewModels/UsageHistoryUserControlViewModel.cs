@@ -163,14 +163,14 @@ namespace ScribeAssistEntitlementManagement.ViewModels
         {
             if (UsageHistoryList.Count == 0)
             {
-                CustomDialogUserControlView dlg = new CustomDialogUserControlView();
+                CustomDialogUserControlView emptyDialog = new CustomDialogUserControlView();
                 CustomDialogUserControlViewModel vm = new CustomDialogUserControlViewModel(MessageBoxButton.OK, MessageBoxImage.Information)
                 {
                     Message = "出力対象が存在しないため、処理を終了します。"
                 };
-                dlg.DataContext = vm;
+                emptyDialog.DataContext = vm;
 
-                await DialogHost.Show(dlg);
+                await DialogHost.Show(emptyDialog);
                 Logger.WriteLog(vm.Message);
                 return;
             }

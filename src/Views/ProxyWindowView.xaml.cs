@@ -1,5 +1,6 @@
 namespace ScribeAssistEntitlementManagement.Views;
 
+using ScribeAssistEntitlementManagement.ViewModels;
 using System.Windows;
 
 /// <summary>
@@ -10,7 +11,12 @@ public partial class ProxyWindowView : Window
     /// <summary>初期化</summary>
     public ProxyWindowView()
     {
-        // Loads the XAML layout only; no DataContext is set here.
+        // Loads the XAML layout; the opener sets the DataContext, whose LoadedCommand runs on Loaded.
         InitializeComponent();
+    }
+
+    private void Window_Loaded(object sender, RoutedEventArgs e)
+    {
+        (DataContext as ProxyWindowViewModel)?.LoadedCommand.Execute(this);
     }
 }
