@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading.Tasks;
 using static ScribeAssistEntitlementManagement.Constants.Enums;
 
 namespace ScribeAssistEntitlementManagement.Helpers
@@ -63,10 +64,14 @@ namespace ScribeAssistEntitlementManagement.Helpers
                 {
                     request.Headers.Add(header.Key, header.Value);
                 }
-                using (var response = _httpClient.SendAsync(request).GetAwaiter().GetResult())
+                // Sent on the thread pool so that a caller on the UI thread can wait for it.
+                return Task.Run(async () =>
                 {
-                    return response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
-                }
+                    using (var response = await _httpClient.SendAsync(request))
+                    {
+                        return await response.Content.ReadAsStringAsync();
+                    }
+                }).GetAwaiter().GetResult();
             }
         }
     }

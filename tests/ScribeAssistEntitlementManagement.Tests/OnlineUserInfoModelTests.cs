@@ -1,5 +1,4 @@
 using ScribeAssistEntitlementManagement.Models;
-using ScribeAssistEntitlementManagement.Models.Dtos;
 using System;
 using System.Linq;
 using Xunit;
@@ -8,11 +7,6 @@ namespace ScribeAssistEntitlementManagement.Tests
 {
     public class OnlineUserInfoModelTests
     {
-        private static readonly AuthorizeEntitlementIdResponseDto SignedIn = new AuthorizeEntitlementIdResponseDto
-        {
-            EntitlementId = "EID-1", CustomerId = "CUST-1", ProductKey = "PK-1", ConcurrencyLimit = 5, IsAuthenticated = true,
-        };
-
         [Fact]
         public void SessionsInUseBecomeRowsWithTheirStartInJst()
         {
@@ -21,7 +15,7 @@ namespace ScribeAssistEntitlementManagement.Tests
                 + "{\"user\":\"suzuki\",\"startTime\":\"2026-12-13T20:00:00Z\"}]}}");
             var model = new OnlineUserInfoModel();
 
-            model.UpdateOnlineUserList(SignedIn);
+            model.UpdateOnlineUserList(TestServer.SignedIn);
 
             Assert.Equal("/api/customers/identifier=CUST-1/licenseSessions", server.LastUrl.AbsolutePath);
             Assert.Equal(new[] { "yamada", "suzuki" }, model.OnlineUserList.Select(x => x.UserName));
@@ -35,7 +29,7 @@ namespace ScribeAssistEntitlementManagement.Tests
             TestServer.Answering("{\"licenseSessions\":{}}");
             var model = new OnlineUserInfoModel();
 
-            model.UpdateOnlineUserList(SignedIn);
+            model.UpdateOnlineUserList(TestServer.SignedIn);
 
             Assert.Empty(model.OnlineUserList);
         }

@@ -17,6 +17,14 @@ namespace ScribeAssistEntitlementManagement.Tests
     /// </summary>
     public sealed class TestServer
     {
+        /// <summary>
+        /// A sign-in result as the tests build it (they begin behind the licence check).
+        /// </summary>
+        public static readonly AuthorizeEntitlementIdResponseDto SignedIn = new AuthorizeEntitlementIdResponseDto
+        {
+            EntitlementId = "EID-1", CustomerId = "CUST-1", ProductKey = "PK-1", ConcurrencyLimit = 5, IsAuthenticated = true,
+        };
+
         private static readonly Lazy<TestServer> _instance = new Lazy<TestServer>(() => new TestServer());
         private readonly HttpListener _listener = new HttpListener();
         private string _body = "";

@@ -1,5 +1,4 @@
 using ScribeAssistEntitlementManagement.Models;
-using ScribeAssistEntitlementManagement.Models.Dtos;
 using System;
 using System.Linq;
 using System.Web;
@@ -9,11 +8,6 @@ namespace ScribeAssistEntitlementManagement.Tests
 {
     public class UsageHistoryInfoModelTests
     {
-        private static readonly AuthorizeEntitlementIdResponseDto SignedIn = new AuthorizeEntitlementIdResponseDto
-        {
-            EntitlementId = "EID-1", CustomerId = "CUST-1", ProductKey = "PK-1", ConcurrencyLimit = 5, IsAuthenticated = true,
-        };
-
         private static string Consumption(string from, string till) =>
             $"<Consumption><Duration><From>{from}</From><Till>{till}</Till></Duration></Consumption>";
 
@@ -35,7 +29,7 @@ namespace ScribeAssistEntitlementManagement.Tests
                 + "</CustomerConsumption></FeatureConsumption></BreakUpInformation></ItemizedBillingInformation>"));
             var model = new UsageHistoryInfoModel();
 
-            Assert.Null(model.UpdateUsageHistoryList(SignedIn, "2026/12/01", "2026/12/14"));
+            Assert.Null(model.UpdateUsageHistoryList(TestServer.SignedIn, "2026/12/01", "2026/12/14"));
 
             var query = HttpUtility.ParseQueryString(server.LastUrl.Query);
             Assert.Equal("/api/reports/name=UsageBill", server.LastUrl.AbsolutePath);
@@ -59,7 +53,7 @@ namespace ScribeAssistEntitlementManagement.Tests
             TestServer.Answering($"<errorResponse><errorCode>{errorCode}</errorCode><description>x</description></errorResponse>");
             var model = new UsageHistoryInfoModel();
 
-            Assert.Equal(message, model.UpdateUsageHistoryList(SignedIn, "2026/12/01", "2026/12/14"));
+            Assert.Equal(message, model.UpdateUsageHistoryList(TestServer.SignedIn, "2026/12/01", "2026/12/14"));
             Assert.Empty(model.UsageHistoryList);
         }
 
@@ -69,7 +63,7 @@ namespace ScribeAssistEntitlementManagement.Tests
             TestServer.Answering(Report(""));
             var model = new UsageHistoryInfoModel();
 
-            Assert.Null(model.UpdateUsageHistoryList(SignedIn, "2026/12/01", "2026/12/14"));
+            Assert.Null(model.UpdateUsageHistoryList(TestServer.SignedIn, "2026/12/01", "2026/12/14"));
             Assert.Empty(model.UsageHistoryList);
         }
     }
