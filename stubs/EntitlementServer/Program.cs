@@ -12,7 +12,8 @@ using System.Xml.Linq;
 
 const string Prefix = "http://localhost:8080/api/";
 var dataPath = args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "sessions.json");
-var sessions = JsonSerializer.Deserialize<List<Session>>(File.ReadAllText(dataPath), new JsonSerializerOptions { PropertyNameCaseInsensitive = true })!;
+var sessions = JsonSerializer.Deserialize<List<Session>>(File.ReadAllText(dataPath), new JsonSerializerOptions { PropertyNameCaseInsensitive = true })!
+    .Select(x => x with { Start = x.Start.ToUniversalTime(), End = x.End?.ToUniversalTime() }).ToList();
 
 using var listener = new HttpListener();
 listener.Prefixes.Add(Prefix);
@@ -43,7 +44,7 @@ static (HttpStatusCode, string, string) Answer(Uri url, List<Session> sessions)
     {
         var customerId = segments[1].Substring("identifier=".Length);
         var inUse = sessions.Where(x => x.CustomerId == customerId && x.End == null)
-            .Select(x => new { user = x.User, startTime = x.Start.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture) });
+            .Select(x => new { user = x.User, startTime = x.Start.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture) });
         return (HttpStatusCode.OK, "application/json", JsonSerializer.Serialize(new { licenseSessions = new { licenseSession = inUse } }));
     }
     if (segments.Length == 2 && segments[0] == "reports" && segments[1] == "name=UsageBill")
@@ -67,7 +68,7 @@ static (HttpStatusCode, string, string) UsageBill(System.Collections.Specialized
         return XmlError(3238, "The date range is over 1440 days.");
     }
     var ended = sessions.Where(x => x.ProductKey == query["productKey"] && x.End != null
-            && x.Start.ToUniversalTime().Date >= startDate && x.Start.ToUniversalTime().Date <= endDate)
+            && x.Start.Date >= startDate && x.Start.Date <= endDate)
         .OrderBy(x => x.Start).ToList();
     if (ended.Count > 2000)
     {
@@ -81,7 +82,7 @@ static (HttpStatusCode, string, string) UsageBill(System.Collections.Specialized
     if (ended.Count > 0)
     {
         var english = new CultureInfo("en-US");
-        string Format(DateTime x) => x.ToUniversalTime().ToString("ddd, d MMM yyyy HH:mm:ss fff", english);
+        string Format(DateTime x) => x.ToString("ddd, d MMM yyyy HH:mm:ss fff", english);
         var identities = ended.GroupBy(x => x.User).Select(user => new XElement("IdentityConsumption",
             new XElement("UserName", user.Key),
             new XElement("ConsumptionPattern", user.Select(x => new XElement("Consumption",
