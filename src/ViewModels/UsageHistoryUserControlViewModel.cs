@@ -82,16 +82,16 @@ namespace ScribeAssistEntitlementManagement.ViewModels
             await Task.Run(() =>
             {
                 // 「検索中」表示
-                System.Windows.Threading.Dispatcher.CurrentDispatcher.Invoke(
+                Application.Current.Dispatcher.Invoke(
                     () => { SearchingVisibility = Visibility.Visible; });
 
-                UpdateUsageHistoryList();
+                Application.Current.Dispatcher.Invoke(UpdateUsageHistoryList);
 
                 // 少し待機させないと「検索中」が表示されずにグルグル表示が消えてしまう
                 System.Threading.Thread.Sleep(3000);
 
                 // 「検索」表示
-                System.Windows.Threading.Dispatcher.CurrentDispatcher.Invoke(
+                Application.Current.Dispatcher.Invoke(
                    () => { SearchingVisibility = Visibility.Collapsed; });
             });
         }
