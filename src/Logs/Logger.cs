@@ -101,16 +101,12 @@ namespace ScribeAssistEntitlementManagement.Logs
 
             if (sfd.ShowDialog() == true)
             {
-                if(File.Exists(sfd.FileName))
-                {
-                    File.Delete(sfd.FileName);
-                }
                 System.Console.WriteLine(sfd.FileName);
+                string startTempPath = Path.GetTempPath() + System.DateTime.Now.ToString("yyyyMMddHHmmss");
                 try
                 {
                     string startPath = outputDirPath;
                     string zipPath = sfd.FileName;
-                    string startTempPath = Path.GetTempPath() + System.DateTime.Now.ToString("yyyyMMddHHmmss");
 
                     CreateFromDirectory(startPath, startTempPath, zipPath);
                     DeleteFolder(startTempPath);
@@ -118,6 +114,8 @@ namespace ScribeAssistEntitlementManagement.Logs
                 catch (Exception e)
                 {
                     CommonUtility.ExceptionProcessor(e, false);
+                    DeleteFolder(startTempPath);
+                    return false;
                 }
             }
             else

@@ -70,7 +70,7 @@ namespace ScribeAssistEntitlementManagement.Utilities
                     using (CryptoStream ctStream = new CryptoStream(mStream, decryptor, CryptoStreamMode.Read))
                     using (var sr = new StreamReader(ctStream))
                     {
-                        text = sr.ReadLine();
+                        text = sr.ReadToEnd();
                     }
                     return text;
                 }
