@@ -34,9 +34,9 @@ namespace ScribeAssistEntitlementManagement.Models
             // entitlement ids from it.
             _authorizeEntitlementIdResponseDto = authorizeEntitlementIdResponseDto;
 
-            var parsedResixResponseJson = new JsonParser(GetResponseJson()).Parse();
+            var parsedResponseJson = new JsonParser(GetResponseJson()).Parse();
 
-            SetOnlineUserList(parsedResixResponseJson);
+            SetOnlineUserList(parsedResponseJson);
         }
 
         /// <summary>

@@ -195,17 +195,17 @@ namespace ScribeAssistEntitlementManagement.Models
                 // so those sessions are over too.
                 workList = workList.OrderByDescending(x => x).ToList();
                 var copiedList = new List<DateTime>();
-                foreach (var list in workList)
+                foreach (var endDateTime in workList)
                 {
                     // A session ending exactly when this one starts is not counted as overlapping,
                     // because the comparison is >=.
-                    if (item.UseStartDateTime >= list)
+                    if (item.UseStartDateTime >= endDateTime)
                     {
                         break;
 
                     }else
                     {
-                        copiedList.Add(list);
+                        copiedList.Add(endDateTime);
                     }
                 }
                 // Only sessions still running at this start carry over, so this session's count is

@@ -20,15 +20,15 @@ namespace ScribeAssistEntitlementManagement.Utilities
             string cipher;
             try
             {
-                using (RijndaelManaged rijdael = new RijndaelManaged())
+                using (RijndaelManaged rijndael = new RijndaelManaged())
                 {
-                    rijdael.BlockSize = 128;
-                    rijdael.KeySize = 128;
-                    rijdael.Mode = CipherMode.CBC;
-                    rijdael.Padding = PaddingMode.PKCS7;
-                    rijdael.IV = Encoding.UTF8.GetBytes(AES_IV);
-                    rijdael.Key = Encoding.UTF8.GetBytes(AES_Key);
-                    ICryptoTransform encryptor = rijdael.CreateEncryptor(rijdael.Key, rijdael.IV);
+                    rijndael.BlockSize = 128;
+                    rijndael.KeySize = 128;
+                    rijndael.Mode = CipherMode.CBC;
+                    rijndael.Padding = PaddingMode.PKCS7;
+                    rijndael.IV = Encoding.UTF8.GetBytes(AES_IV);
+                    rijndael.Key = Encoding.UTF8.GetBytes(AES_Key);
+                    ICryptoTransform encryptor = rijndael.CreateEncryptor(rijndael.Key, rijndael.IV);
                     using (MemoryStream mStream = new MemoryStream())
                     {
                         using (CryptoStream ctStream = new CryptoStream(mStream, encryptor, CryptoStreamMode.Write))
@@ -57,15 +57,15 @@ namespace ScribeAssistEntitlementManagement.Utilities
             string text = string.Empty;
             try
             {
-                using (RijndaelManaged rijdael = new RijndaelManaged())
+                using (RijndaelManaged rijndael = new RijndaelManaged())
                 {
-                    rijdael.BlockSize = 128;
-                    rijdael.KeySize = 128;
-                    rijdael.Mode = CipherMode.CBC;
-                    rijdael.Padding = PaddingMode.PKCS7;
-                    rijdael.IV = Encoding.UTF8.GetBytes(AES_IV);
-                    rijdael.Key = Encoding.UTF8.GetBytes(AES_Key);
-                    ICryptoTransform decryptor = rijdael.CreateDecryptor(rijdael.Key, rijdael.IV);
+                    rijndael.BlockSize = 128;
+                    rijndael.KeySize = 128;
+                    rijndael.Mode = CipherMode.CBC;
+                    rijndael.Padding = PaddingMode.PKCS7;
+                    rijndael.IV = Encoding.UTF8.GetBytes(AES_IV);
+                    rijndael.Key = Encoding.UTF8.GetBytes(AES_Key);
+                    ICryptoTransform decryptor = rijndael.CreateDecryptor(rijndael.Key, rijndael.IV);
                     using (MemoryStream mStream = new MemoryStream(Convert.FromBase64String(cipher)))
                     using (CryptoStream ctStream = new CryptoStream(mStream, decryptor, CryptoStreamMode.Read))
                     using (var sr = new StreamReader(ctStream))
