@@ -180,7 +180,6 @@ namespace ScribeAssistEntitlementManagement.Logs
             Directory.CreateDirectory(startTempPath);
             if (Directory.Exists(startTempPath))
             {
-                string d = startTempPath;
                 string entryname = Path.GetFileNameWithoutExtension(startPath);
                 if (entryname.StartsWith(@"\"))
                 {
@@ -188,7 +187,7 @@ namespace ScribeAssistEntitlementManagement.Logs
                 }
                 if (0 < entryname.Length)
                 {
-                    zip.AddDirectory(d, entryname);
+                    zip.AddDirectory(startTempPath, entryname);
                 }
                 foreach (string d2 in Directory.GetDirectories(startPath))
                 {

@@ -36,9 +36,7 @@ namespace ScribeAssistEntitlementManagement.Models
             var authorizedId = CommonConstants.USER_ID;
             var entitlementId = _authorizeEntitlementIdResponseDto.EntitlementId;
             var parameters = CreateParameters(startDate, endDate);
-            var result = HttpClientHelper.Instance.Get(uri, authorizedId, entitlementId, null, parameters, Enums.ResponseType.Xml);
-
-            return result;
+            return HttpClientHelper.Instance.Get(uri, authorizedId, entitlementId, null, parameters, Enums.ResponseType.Xml);
         }
 
         private string CreateUri()
@@ -226,7 +224,6 @@ namespace ScribeAssistEntitlementManagement.Models
         /// </summary>
         public bool SaveCsvFile(string fullPath, List<UsageHistoryInfoResponseDto> usageHistoryList)
         {
-            bool isResult = true;
             try
             {
 
@@ -249,14 +246,13 @@ namespace ScribeAssistEntitlementManagement.Models
                     csvTextBuf.Append(Environment.NewLine);
                 }
                 SaveCsvHelper.Instance.SaveCsvFile(fullPath, csvTextBuf);
-                return isResult;
+                return true;
 
             }
             catch (Exception e)
             {
                 Logger.WriteErrorLog(e);
-                isResult = false;
-                return isResult;
+                return false;
             }
         }
         private string EncloseChar(object value, char enclose)

@@ -17,7 +17,6 @@ namespace ScribeAssistEntitlementManagement.Utilities
             {
                 return "";
             }
-            string cipher;
             try
             {
                 using (RijndaelManaged rijndael = new RijndaelManaged())
@@ -36,9 +35,8 @@ namespace ScribeAssistEntitlementManagement.Utilities
                         {
                             sw.Write(text);
                         }
-                        cipher = Convert.ToBase64String(mStream.ToArray());
+                        return Convert.ToBase64String(mStream.ToArray());
                     }
-                    return cipher;
                 }
             }
             catch (Exception ex)
@@ -54,7 +52,6 @@ namespace ScribeAssistEntitlementManagement.Utilities
             {
                 return "";
             }
-            string text = string.Empty;
             try
             {
                 using (RijndaelManaged rijndael = new RijndaelManaged())
@@ -70,9 +67,8 @@ namespace ScribeAssistEntitlementManagement.Utilities
                     using (CryptoStream ctStream = new CryptoStream(mStream, decryptor, CryptoStreamMode.Read))
                     using (var sr = new StreamReader(ctStream))
                     {
-                        text = sr.ReadToEnd();
+                        return sr.ReadToEnd();
                     }
-                    return text;
                 }
             }
             catch (Exception ex)

@@ -168,8 +168,7 @@ namespace ScribeAssistEntitlementManagement.ViewModels
             }
             if (message.Length > 0)
             {
-                var errorMessage = "入力値に誤りがあります。以下をご確認ください。\n\n" + message.ToString();
-                return errorMessage;
+                return "入力値に誤りがあります。以下をご確認ください。\n\n" + message.ToString();
             }
             return "";
         }
